@@ -104,9 +104,9 @@ namespace OkoMailTools
         /// Static, so every Mail instance shares one set of results, and the latest GetBody call
         /// replaces them for all callers.
         /// </summary>
-        public static List<int> ElementTextIndex;
-        public static List<string> ElementTagName;
-        public static List<string> ElementHref;
+        public static List<int> ElementTextIndex = new List<int>();
+        public static List<string> ElementTagName = new List<string>();
+        public static List<string> ElementHref = new List<string>();
 
         #region private members
 
@@ -115,6 +115,27 @@ namespace OkoMailTools
         private static bool IsBodyHTML = false;
 
 
+
+        /// <summary>
+        /// An HTML text part becomes HtmlBody, as the text that ConvertDoc makes of it; a plain-text
+        /// part becomes PlainTextBody. Other parts are passed over.
+        /// </summary>
+        private static void HandleMimeEntity(MimeEntity entity)
+        {
+            TextPart part = entity as TextPart;
+            if (part == null)
+                return;
+            if (part.IsHtml)
+            {
+                HtmlPages.HtmlDocument doc = new HtmlPages.HtmlDocument();
+                doc.LoadHtml(part.Text);
+                HtmlBody = ConvertDoc(doc);
+            }
+            else if (part.IsPlain)
+            {
+                PlainTextBody = part.Text;
+            }
+        }
 
         private static string ConvertDoc(HtmlPages.HtmlDocument doc)
         {
