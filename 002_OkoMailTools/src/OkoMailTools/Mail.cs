@@ -5,7 +5,7 @@ using System.Text.RegularExpressions;
 using System.IO;
 
 using MimeKit;
-using HtmlPages = HtmlAgilityPack;
+using HtmlAgilityPack;
 using System.Runtime.InteropServices;
 using System.ComponentModel.Design.Serialization;
 
@@ -127,7 +127,7 @@ namespace OkoMailTools
                 return;
             if (part.IsHtml)
             {
-                HtmlPages.HtmlDocument doc = new HtmlPages.HtmlDocument();
+                HtmlDocument doc = new HtmlDocument();
                 doc.LoadHtml(part.Text);
                 HtmlBody = ConvertDoc(doc);
             }
@@ -137,7 +137,7 @@ namespace OkoMailTools
             }
         }
 
-        private static string ConvertDoc(HtmlPages.HtmlDocument doc)
+        private static string ConvertDoc(HtmlDocument doc)
         {
             using (StringWriter sw = new StringWriter())
             {
@@ -186,15 +186,15 @@ namespace OkoMailTools
                 return new BoolWrapper { Value = boolWrapper };
             }
         }
-        internal static void ConvertContentTo(HtmlPages.HtmlNode node, TextWriter outText, PreceedingDomTextInfo textInfo)
+        internal static void ConvertContentTo(HtmlNode node, TextWriter outText, PreceedingDomTextInfo textInfo)
         {
-            foreach (HtmlPages.HtmlNode subnode in node.ChildNodes)
+            foreach (HtmlNode subnode in node.ChildNodes)
             {
                 ConvertTo(subnode, outText, textInfo);
             }
         }
 
-        public static void ConvertTo(HtmlPages.HtmlNode node, TextWriter outText)
+        public static void ConvertTo(HtmlNode node, TextWriter outText)
         {
             ConvertTo(node, outText, new PreceedingDomTextInfo(isFirstTextOfDocWritten: false));
         }
@@ -205,30 +205,30 @@ namespace OkoMailTools
         /// <param name="node"></param>
         /// <param name="outText"></param>
         /// <param name="textInfo"></param>
-        internal static void ConvertTo(HtmlPages.HtmlNode node, TextWriter outText, PreceedingDomTextInfo textInfo)
+        internal static void ConvertTo(HtmlNode node, TextWriter outText, PreceedingDomTextInfo textInfo)
         {
             string parentname="";
-            HtmlPages.HtmlNodeType nodetype = node.NodeType;
+            HtmlNodeType nodetype = node.NodeType;
             switch (nodetype)
             {
-                case HtmlPages.HtmlNodeType.Document:
+                case HtmlNodeType.Document:
                     {
                         ConvertContentTo(node, outText, textInfo);
                         return;
                     }
-                case HtmlPages.HtmlNodeType.Text:
+                case HtmlNodeType.Text:
                     {
                         parentname = node.ParentNode.Name;
                         if ((parentname == "script") || (parentname == "style"))
                             return;
 
                         //Read only the text nodes from the DOM, stripping tags       
-                        string dom_text = ((HtmlPages.HtmlTextNode)node).Text;
+                        string dom_text = ((HtmlTextNode)node).Text;
 
                         //Check if the HTML I encountered uses "overlapped elements"           
                         //...which can happen when someone sloppily tries to fix broken markup by inserting  a closing tag: <br></br>.             
                         //We ignore this text node if so, or we'll get double spaces in all the places someone tried to fix their markup.          
-                        if (HtmlPages.HtmlNode.IsOverlappedClosingElement(dom_text))
+                        if (HtmlNode.IsOverlappedClosingElement(dom_text))
                             return;
                         //if text is empty 
                         if (dom_text.Length == 0)
@@ -249,7 +249,7 @@ namespace OkoMailTools
                         // Runs of two or more whitespace characters become one space. The trailing
                         // space is handled separately below, so it never doubles up with the next
                         // node's leading space.
-                        outText.Write(HtmlPages.HtmlEntity.DeEntitize(Regex.Replace(dom_text.TrimEnd(), @"\s{2,}", " ")));
+                        outText.Write(HtmlEntity.DeEntitize(Regex.Replace(dom_text.TrimEnd(), @"\s{2,}", " ")));
 
                         // Records whether the raw text ended in whitespace, so the next text node
                         // trims its leading space instead of adding another.
@@ -257,7 +257,7 @@ namespace OkoMailTools
                             outText.Write(' ');
                         return;
                     }
-                case HtmlPages.HtmlNodeType.Element:
+                case HtmlNodeType.Element:
                     {
                         break;
                     }
@@ -368,7 +368,7 @@ namespace OkoMailTools
                     if (node.Attributes.Contains("alt"))
                     {
                         string alt_text = node.Attributes["alt"].Value;
-                        alt_text = HtmlPages.HtmlEntity.DeEntitize(alt_text);
+                        alt_text = HtmlEntity.DeEntitize(alt_text);
                         if (alt_text.Length > 0)
                         {
                             // Alt text is shown in brackets; for example, alt "logo" gives
