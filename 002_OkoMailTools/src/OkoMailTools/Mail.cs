@@ -74,7 +74,6 @@ namespace OkoMailTools
         /// </summary>
         public string GetHrefFromPos(int TextPos)
         {
-            string href = "";
             for (int i = 0; i < ElementTextIndex.Count; i++)
             {
                 if (ElementTextIndex.ElementAt(i) >= TextPos)
@@ -82,7 +81,7 @@ namespace OkoMailTools
                     return (ElementHref.ElementAt(i));
                 }
             }
-            return (href);
+            return "";
         }
         /// <summary>
         /// Same search as GetHrefFromPos, returning the tag name instead; empty when TextPos is
@@ -90,7 +89,6 @@ namespace OkoMailTools
         /// </summary>
         public string GetTypeFromPos(int TextPos)
         {
-            string Type = "";
             for (int i = 0; i < ElementTextIndex.Count; i++)
             {
                 if (ElementTextIndex.ElementAt(i) >= TextPos)
@@ -98,7 +96,7 @@ namespace OkoMailTools
                     return (ElementTagName.ElementAt(i));
                 }
             }
-            return (Type);
+            return "";
         }
         /// <summary>
         /// Static, so every Mail instance shares one set of results, and the latest GetBody call
@@ -208,8 +206,7 @@ namespace OkoMailTools
         internal static void ConvertTo(HtmlNode node, TextWriter outText, PreceedingDomTextInfo textInfo)
         {
             string parentname="";
-            HtmlNodeType nodetype = node.NodeType;
-            switch (nodetype)
+            switch (node.NodeType)
             {
                 case HtmlNodeType.Document:
                     {
@@ -273,7 +270,6 @@ namespace OkoMailTools
             string End = null;
             bool bNewline;
             bool bEndContent = false;
-            string tag = node.Name;
             // Start offset of this element, taken as the length of everything written so far. This
             // assumes outText.ToString() returns the accumulated text, as StringWriter does.
             TextIndex = outText.ToString().Length;
@@ -330,8 +326,7 @@ namespace OkoMailTools
                 case "a":
                     if (node.Attributes.Contains("href"))
                     {
-                        string parsedhref = node.Attributes["href"].Value.Trim();
-                        sHref = parsedhref;
+                        sHref = node.Attributes["href"].Value.Trim();
                     }
                     bNewline = true;
                     break;
@@ -387,7 +382,7 @@ namespace OkoMailTools
 
             // Recorded before the children are processed, so a parent's entry comes before its
             // descendants' entries in all three lists.
-            ElementTagName.Add(tag);
+            ElementTagName.Add(node.Name);
             ElementHref.Add(sHref);
             ElementTextIndex.Add(TextIndex);
 
