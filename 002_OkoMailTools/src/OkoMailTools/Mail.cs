@@ -179,9 +179,9 @@ namespace OkoMailTools
             /// Creates a new wrapper on every conversion, so assigning a bool produces an unshared
             /// flag.
             /// </summary>
-            public static implicit operator BoolWrapper(bool boolWrapper)
+            public static implicit operator BoolWrapper(bool value)
             {
-                return new BoolWrapper { Value = boolWrapper };
+                return new BoolWrapper { Value = value };
             }
         }
         internal static void ConvertContentTo(HtmlNode node, TextWriter outText, PreceedingDomTextInfo textInfo)
