@@ -7,7 +7,6 @@ using System.IO;
 using MimeKit;
 using HtmlAgilityPack;
 using System.Runtime.InteropServices;
-using System.ComponentModel.Design.Serialization;
 
 namespace OkoMailTools
 {
@@ -401,6 +400,6 @@ namespace OkoMailTools
             }
         }
 
-    }   
-    #endregion
+        #endregion
+    }
 }
